@@ -1,0 +1,10 @@
+using System;
+
+namespace SnapDevelop.LicenseServices
+{
+    public class LicenseCheckError
+    {
+        public String Module { get; internal set; }
+        public LicenseType RequiredLicenseType { get; internal set; }
+    }
+}

@@ -1,0 +1,34 @@
+namespace SnapDevelop.LicenseServices
+{
+    internal static class LicenseInfoExtensions
+    {
+        private const int LOGIN = 1;
+
+        public static LicenseProviderBase GetLoginedLicenseProvider(this LicenseInfo licInfo, ILicenseService service)
+        {
+            if (licInfo.HasOnlineLicese)
+            {
+                if (licInfo.OnlineOfficalLicense.LoginState == LOGIN)
+                {
+                    return service.GetProvider(LicenseType.OnlineLicense) as LicenseProviderBase;
+                }
+            }
+            if (licInfo.HasOnlineTrialLicense)
+            {
+                if (licInfo.OnlineTrialLicense.LoginState == LOGIN)
+                {
+                    return service.GetProvider(LicenseType.OnlineTrialLicense) as LicenseProviderBase;
+                }
+            }
+            if (licInfo.HasOnlineLicese)
+            {
+                return service.GetProvider(LicenseType.OnlineLicense) as LicenseProviderBase;
+            }
+            if (licInfo.HasOnlineTrialLicense)
+            {
+                return service.GetProvider(LicenseType.OnlineTrialLicense) as LicenseProviderBase;
+            }
+            return null;
+        }
+    }
+}
