@@ -58,7 +58,7 @@ namespace SnapDevelop.LicenseServices
                             IsLicenseLogin = false,
                             License = provider.License,
                             IsServerError = true,
-                            ServerError = (int)LicenseServerError.LICENSE_ALREADY_LOGIN,
+                            ServerError = (int)LicenseServerError.LoginOtherPlace,
                             ErrorMessage = "License is logined in other place"
                         };
                     }
@@ -83,7 +83,7 @@ namespace SnapDevelop.LicenseServices
                             IsLicenseLogin = false,
                             License = provider.License,
                             IsServerError = true,
-                            ServerError = (int)LicenseServerError.LICENSE_ALREADY_LOGIN,
+                            ServerError = (int)LicenseServerError.LoginOtherPlace,
                             ErrorMessage = "License is logined in other place"
                         };
                     }
@@ -100,7 +100,7 @@ namespace SnapDevelop.LicenseServices
             }
             catch (SDLicenseException ex)
             {
-                if (ex.ServerError != (int)LicenseServerError.LICENSE_NOT_EXIST)
+                if (ex.ServerError != (int)LicenseServerError.ValiedLicenseNotFound)
                 {
                     throw;
                 }
@@ -116,9 +116,9 @@ namespace SnapDevelop.LicenseServices
             }
             catch (SDLicenseException ex)
             {
-                if (ex.ServerError != (int)LicenseServerError.LICENSE_NOT_EXIST
-                    && ex.ServerError != (int)LicenseServerError.LICENSE_EXPIRED_WITH_DATE
-                    && ex.ServerError != (int)LicenseServerError.LICENSE_EXPIRED_WITH_USED_HOURS
+                if (ex.ServerError != (int)LicenseServerError.ValiedLicenseNotFound
+                    && ex.ServerError != (int)LicenseServerError.LicenseExpired
+                    && ex.ServerError != (int)LicenseServerError.LicenseExpired
                     )
                 {
                     throw;
@@ -132,7 +132,7 @@ namespace SnapDevelop.LicenseServices
                 IsLicenseLogin = false,
                 License = License,
                 IsServerError = true,
-                ServerError = (int)LicenseServerError.LICENSE_ALREADY_LOGIN,
+                ServerError = (int)LicenseServerError.LoginOtherPlace,
                 ErrorMessage = "License is logined in other place"
             };
         }
@@ -191,7 +191,7 @@ namespace SnapDevelop.LicenseServices
         protected LicenseInfo GetLicenseInfo(string user)
         {
             var result = PBLienseWrapper.GetLicenseInfo(user);
-            if (result.err != LicenseLocalError.NO_LOCAL_ERROR)
+            if (result.err != LicenseLocalError.Success)
             {
                 throw new SDLicenseException()
                 {
@@ -312,7 +312,7 @@ namespace SnapDevelop.LicenseServices
             _license.User = user;
             _license.Password = pwd;
             var result = PBLienseWrapper.Verify(user, pwd, isTrial);
-            if (result.Error != LicenseLocalError.NO_LOCAL_ERROR)
+            if (result.Error != LicenseLocalError.Success)
             {
                 throw new SDLicenseException()
                 {
@@ -324,7 +324,7 @@ namespace SnapDevelop.LicenseServices
                     LocalError = (int)result.Error,
                 };
             }
-            if (result.SrvError.ErrorCode != LicenseServerError.SUCCESS)
+            if (result.SrvError.ErrorCode != LicenseServerError.Success)
             {
                 throw new SDLicenseException()
                 {
@@ -343,7 +343,7 @@ namespace SnapDevelop.LicenseServices
         protected ILicenseProvider LastUsignedLicense(string user)
         {
             var result = PBLienseWrapper.GetLicenseInfo(user);
-            if (result.err == LicenseLocalError.NO_LOCAL_ERROR)
+            if (result.err == LicenseLocalError.Success)
             {
                 LicenseInfo licInfo = result.info;
                 LicenseProviderBase provider = null;

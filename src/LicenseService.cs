@@ -93,7 +93,7 @@ namespace SnapDevelop.LicenseServices
                 if (!string.IsNullOrWhiteSpace(pbuser))
                 {
                     var (error, info) = PBLienseWrapper.GetLicenseInfo(pbuser);
-                    if (error == LicenseLocalError.NO_LOCAL_ERROR)
+                    if (error == LicenseLocalError.Success)
                     {
                         var pblic = LicenseCreator.CreateLicense(info, product, pbproduct.LastUsedLicenseVer);
                         userAccount = pblic != null ? pblic.User

@@ -14,7 +14,7 @@ namespace SnapDevelop.LicenseServices
             _license = new OnlineLicense { IsActived = false, Product = product, ProductEdition = ProductEdition.Community };
         }
 
-        protected override LicenseType LicenseType => LicenseType.Online;
+        protected override LicenseType LicenseType => LicenseType.OnlineLicense;
 
         public override ILicenseProvider Login(string user, string pwd)
         {
@@ -302,7 +302,7 @@ namespace SnapDevelop.LicenseServices
                     // checked.
                     var license = Login(user, pwd, isTrial);//没登陆先登陆再 切换
 
-                    if ((!(license.License.LicenseType == LicenseType.Trial)) && isTrial)
+                    if ((!(license.License.LicenseType == LicenseType.OnlineTrialLicense)) && isTrial)
                     {
                         var l = license.Switch();
                     }

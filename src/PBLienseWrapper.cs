@@ -208,7 +208,7 @@ namespace SnapDevelop.LicenseServices
         /// yields no info is reported as ValidLicenseNotFound, so a null info never comes with
         /// Success.
         /// </summary>
-        internal static (LicenseLocalError, LicenseInfo) GetLicenseInfo(string user)
+        internal static (LicenseLocalError err, LicenseInfo info) GetLicenseInfo(string user)
         {
             StringBuilder sb = new StringBuilder(10240);
 

@@ -1,0 +1,9 @@
+namespace SnapDevelop.LicenseServices
+{
+    public enum LicenseType
+    {
+        OnlineLicense,
+        OnlineTrialLicense,
+        OfflineLicense
+    }
+}
