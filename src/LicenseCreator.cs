@@ -16,7 +16,7 @@ namespace SnapDevelop.LicenseServices
             switch (type)
             {
                 case LicenseType.OnlineLicense:
-                    return info.HasOnlineLicese ? CreateOnlineLicense(new OnlineLicense(), info.OnlineOfficalLicense, product) : null;
+                    return info.HasOnlineLicense ? CreateOnlineLicense(new OnlineLicense(), info.OnlineOfficalLicense, product) : null;
                 case LicenseType.OnlineTrialLicense:
                     return info.HasOnlineTrialLicense ? CreateOnlineLicense(new OnlineTrialLicense(), info.OnlineTrialLicense, product) : null;
                 case LicenseType.OfflineLicense:

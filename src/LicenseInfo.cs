@@ -19,7 +19,7 @@ namespace SnapDevelop.LicenseServices
         public OfflineLicenseData OfflineLicense { get; set; }
 
 
-        public bool HasOnlineLicese
+        public bool HasOnlineLicense
         {
             get
             {
@@ -44,7 +44,7 @@ namespace SnapDevelop.LicenseServices
         {
             get
             {
-                return !HasOnlineLicese && !HasOnlineTrialLicense && !HasOfflineLicense;
+                return !HasOnlineLicense && !HasOnlineTrialLicense && !HasOfflineLicense;
             }
         }
     }

@@ -6,7 +6,7 @@ namespace SnapDevelop.LicenseServices
 
         public static LicenseProviderBase GetLoginedLicenseProvider(this LicenseInfo licInfo, ILicenseService service)
         {
-            if (licInfo.HasOnlineLicese)
+            if (licInfo.HasOnlineLicense)
             {
                 if (licInfo.OnlineOfficalLicense.LoginState == LOGIN)
                 {
@@ -20,7 +20,7 @@ namespace SnapDevelop.LicenseServices
                     return service.GetProvider(LicenseType.OnlineTrialLicense) as LicenseProviderBase;
                 }
             }
-            if (licInfo.HasOnlineLicese)
+            if (licInfo.HasOnlineLicense)
             {
                 return service.GetProvider(LicenseType.OnlineLicense) as LicenseProviderBase;
             }

@@ -28,7 +28,7 @@ namespace SnapDevelop.LicenseServices
         InvalidParament     = 113   ,//无效的参数
         InvalidResult       = 114,//返回的结果无效
         /// <summary>
-        /// Swtiched handles this code by logging in first and then switching.
+        /// Switched handles this code by logging in first and then switching.
         /// </summary>
         UserNotLogined      = 115, //账户未登陆
         LicenseNotActivated = 116, //未激活导致登陆失败, Code: 5061

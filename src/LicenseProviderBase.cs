@@ -39,7 +39,7 @@ namespace SnapDevelop.LicenseServices
         public virtual ILicenseProvider Verify(string user, string pwd)
         {
             LicenseInfo licInfo = GetLicenseInfo(user);
-            if (licInfo.HasOnlineLicese)
+            if (licInfo.HasOnlineLicense)
             {
                 if (licInfo.OnlineOfficalLicense.LoginState == 1)
                 {
@@ -69,7 +69,7 @@ namespace SnapDevelop.LicenseServices
                 if (licInfo.OnlineTrialLicense.LoginState == 1)
                 {
 
-                    var provider = VerifyTrailLicense(licInfo, user, pwd);
+                    var provider = VerifyTrialLicense(licInfo, user, pwd);
                     if (provider.License.IsActived)
                     {
                         return provider;
@@ -108,7 +108,7 @@ namespace SnapDevelop.LicenseServices
             try
             {
                 // 如果试用许可证在线验证成功
-                var provider = VerifyTrailLicense(licInfo, user, pwd);
+                var provider = VerifyTrialLicense(licInfo, user, pwd);
                 if (provider.License.IsActived)
                 {
                     return provider;
@@ -273,7 +273,7 @@ namespace SnapDevelop.LicenseServices
             UpdateLicense(provider, license);
             return provider;
         }
-        private ILicenseProvider VerifyTrailLicense(LicenseInfo licInfo, string user, string pwd)
+        private ILicenseProvider VerifyTrialLicense(LicenseInfo licInfo, string user, string pwd)
         {
 
             ILicenseProvider provider = _licenseSrv.GetProvider(LicenseType.OnlineTrialLicense);
@@ -340,7 +340,7 @@ namespace SnapDevelop.LicenseServices
         }
 
 
-        protected ILicenseProvider LastUsignedLicense(string user)
+        protected ILicenseProvider LastUsedLicense(string user)
         {
             var result = PBLienseWrapper.GetLicenseInfo(user);
             if (result.err == LicenseLocalError.Success)
@@ -348,7 +348,7 @@ namespace SnapDevelop.LicenseServices
                 LicenseInfo licInfo = result.info;
                 LicenseProviderBase provider = null;
                 ILicense license = null;
-                if (licInfo.HasOnlineLicese && licInfo.OnlineOfficalLicense.LoginState == 1)
+                if (licInfo.HasOnlineLicense && licInfo.OnlineOfficalLicense.LoginState == 1)
                 {
                     provider = _licenseSrv.GetProvider(LicenseType.OnlineLicense) as LicenseProviderBase;
                     license = LicenseCreator.CreateLicense(licInfo, _product, LicenseType.OnlineLicense);
@@ -361,7 +361,7 @@ namespace SnapDevelop.LicenseServices
                         license = LicenseCreator.CreateLicense(licInfo, _product, LicenseType.OnlineTrialLicense);
                     }
                 }
-                if (license != null && CanLicenseUserWithoutInternat(license as OnlineLicense))
+                if (license != null && CanUseLicenseWithoutInternet(license as OnlineLicense))
                 {
                     provider.License = license;
                     return provider;
@@ -369,7 +369,7 @@ namespace SnapDevelop.LicenseServices
             }
             return null;
         }
-        private bool CanLicenseUserWithoutInternat(OnlineLicense license)
+        private bool CanUseLicenseWithoutInternet(OnlineLicense license)
         {
             DateTime now = DateTime.Now;
             DateTime lastCheck = license.LastCheckTime.ToLocalTime();

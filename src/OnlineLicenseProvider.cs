@@ -46,7 +46,7 @@ namespace SnapDevelop.LicenseServices
         {
             try
             {
-                Swtiched(user, pwd, false);
+                Switched(user, pwd, false);
             }
             catch (SDLicenseException)
             {
@@ -55,7 +55,7 @@ namespace SnapDevelop.LicenseServices
         }
 
         /// <summary>
-        /// Shared by the public Login and the UserNotLogined path of Swtiched. It returns only on
+        /// Shared by the public Login and the UserNotLogined path of Switched. It returns only on
         /// success or AlreadyLogined and throws in every other case.
         /// </summary>
         protected ILicenseProvider Login(string user, string pwd, bool isTrial)
@@ -82,7 +82,7 @@ namespace SnapDevelop.LicenseServices
                         // Even when a cached license is found, the result is thrown, not returned,
                         // with IsLicenseLogin true; callers must treat this exception as an
                         // offline login.
-                        var exp = LastUsignedLicense(user);//从网络上登陆不上来，只能从本地授权登陆
+                        var exp = LastUsedLicense(user);//从网络上登陆不上来，只能从本地授权登陆
                         if (exp != null)
                         {
                             throw new SDLicenseException
@@ -287,7 +287,7 @@ namespace SnapDevelop.LicenseServices
         /// <summary>
         /// isTrial is the target of the switch, not the current license type.
         /// </summary>
-        protected void Swtiched(string user, string pwd, bool isTrial)
+        protected void Switched(string user, string pwd, bool isTrial)
         {
             _license.User = user;
             _license.Password = pwd;
@@ -417,10 +417,10 @@ namespace SnapDevelop.LicenseServices
 
                 // LoginState 1 is taken as logged in. When both licenses are logged in, the full
                 // license is signed off and the trial one is left.
-                var hasLoginedLicense = (licInfos.HasOnlineLicese && licInfos.OnlineOfficalLicense.LoginState == 1) || (licInfos.HasOnlineTrialLicense && licInfos.OnlineTrialLicense.LoginState == 1);
+                var hasLoginedLicense = (licInfos.HasOnlineLicense && licInfos.OnlineOfficalLicense.LoginState == 1) || (licInfos.HasOnlineTrialLicense && licInfos.OnlineTrialLicense.LoginState == 1);
                 if (hasLoginedLicense)
                 {
-                    var isTrial = !(licInfos.HasOnlineLicese && licInfos.OnlineOfficalLicense.LoginState == 1);
+                    var isTrial = !(licInfos.HasOnlineLicense && licInfos.OnlineOfficalLicense.LoginState == 1);
 
                     var userPwd = isTrial ? licInfos.OnlineTrialLicense.UserPassword : licInfos.OnlineOfficalLicense.UserPassword;
 

@@ -48,7 +48,7 @@ namespace SnapDevelop.LicenseServices
         {
             try
             {
-                Swtiched(user, pwd, true);
+                Switched(user, pwd, true);
             }
             catch (SDLicenseException)
             {
