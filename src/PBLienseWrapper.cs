@@ -128,7 +128,7 @@ namespace SnapDevelop.LicenseServices
 
             // SrvError is parsed only when the local call succeeded; after a local error it keeps
             // whatever LicenseResult gives it by default, so callers must check Error first.
-            if (result.Error == 0)
+            if (result.Error == LicenseLocalError.Success)
             {
                 result.SrvError = LicenseJsonConverter.ToLicenseSrvResult(sb.ToString());
             }
@@ -151,7 +151,7 @@ namespace SnapDevelop.LicenseServices
                 result.Error = (LicenseLocalError)PBLienseWrapperX86.OnlineLogout(userInfo, sb);
             }
 
-            if (result.Error == 0)
+            if (result.Error == LicenseLocalError.Success)
             {
                 result.SrvError = LicenseJsonConverter.ToLicenseSrvResult(sb.ToString());
             }
@@ -174,7 +174,7 @@ namespace SnapDevelop.LicenseServices
                 result.Error = (LicenseLocalError)PBLienseWrapperX86.OnlineVerify(userInfo, sb);
             }
 
-            if (result.Error == 0)
+            if (result.Error == LicenseLocalError.Success)
             {
                 result.SrvError = LicenseJsonConverter.ToLicenseSrvResult(sb.ToString());
             }
@@ -196,7 +196,7 @@ namespace SnapDevelop.LicenseServices
                 result.Error = (LicenseLocalError)PBLienseWrapperX86.OnlineSwitch(userInfo, sb);
             }
 
-            if (result.Error == 0)
+            if (result.Error == LicenseLocalError.Success)
             {
                 result.SrvError = LicenseJsonConverter.ToLicenseSrvResult(sb.ToString());
             }
@@ -261,7 +261,7 @@ namespace SnapDevelop.LicenseServices
                 result.Error = (LicenseLocalError)PBLienseWrapperX86.OnlineCheckUserByBackupServer(userInfo, sb);
             }
 
-            if (result.Error == 0)
+            if (result.Error == LicenseLocalError.Success)
             {
                 result.SrvError = LicenseJsonConverter.ToLicenseSrvResult(sb.ToString());
             }
