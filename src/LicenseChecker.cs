@@ -22,11 +22,11 @@ namespace SnapDevelop.LicenseServices
                 PluginInfo = pluginInfo
             };
 
-            var context2 = context as SDLicenseContextBase;
-            if ((context2 != null))
+            var sdContext = context as SDLicenseContextBase;
+            if (sdContext != null)
             {
-                var license = context2.License;
-                if ((license != null))
+                var license = sdContext.License;
+                if (license != null)
                 {
                     sdEx.User = license.User;
                     sdEx.IsLicenseLogin = license.IsActived;

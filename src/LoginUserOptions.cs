@@ -15,7 +15,7 @@ namespace SnapDevelop.LicenseServices
         private readonly IEnvironment _env;
 
         private readonly string _cacheFile;
-        readonly byte[] _KEYS = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 }; // placeholder IV
+        readonly byte[] _iv = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 }; // placeholder IV
         readonly string _EncryptKey = "CHANGEME"; // placeholder key
 
         protected LoginUserOptions()
@@ -46,12 +46,12 @@ namespace SnapDevelop.LicenseServices
             {
                 string json = JsonConvert.SerializeObject(this);
                 // 进行加密，防止json文件被非法修改
-                string json2 = Encrypt(json);
+                string encrypted = Encrypt(json);
 
                 using (FileStream fs = new FileStream(_cacheFile, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, true))
                 using (var sw = new StreamWriter(fs, Encoding.ASCII))
                 {
-                    sw.Write(json2);
+                    sw.Write(encrypted);
                     sw.Close();
                 }
             }
@@ -75,17 +75,17 @@ namespace SnapDevelop.LicenseServices
             {
                 string json = "";
                 using (FileStream fs = new FileStream(_cacheFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, true))
-                using (var sw = new StreamReader(fs, Encoding.ASCII))
+                using (var sr = new StreamReader(fs, Encoding.ASCII))
                 {
-                    json = sw.ReadToEnd();
-                    sw.Close();
+                    json = sr.ReadToEnd();
+                    sr.Close();
                 }
-                string json2 = Decrypt(json);
-                if (string.IsNullOrWhiteSpace(json2))
+                string decrypted = Decrypt(json);
+                if (string.IsNullOrWhiteSpace(decrypted))
                 {
                     return false;
                 }
-                var opt = JsonConvert.DeserializeObject<LoginUserOptions>(json2);
+                var opt = JsonConvert.DeserializeObject<LoginUserOptions>(decrypted);
                 if (opt != null)
                 {
                     UserAccount = opt.UserAccount;
@@ -111,11 +111,10 @@ namespace SnapDevelop.LicenseServices
             try
             {
                 byte[] key = Encoding.UTF8.GetBytes(_EncryptKey.Substring(0, 8));
-                byte[] rgbKey = _KEYS;
                 byte[] inputByteArray = Encoding.UTF8.GetBytes(json);
-                DESCryptoServiceProvider dESCryptoServiceProvider = new DESCryptoServiceProvider();
+                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 MemoryStream memoryStream = new MemoryStream();
-                CryptoStream cryptoStream = new CryptoStream(memoryStream, dESCryptoServiceProvider.CreateEncryptor(key, rgbKey), CryptoStreamMode.Write);
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, des.CreateEncryptor(key, _iv), CryptoStreamMode.Write);
                 cryptoStream.Write(inputByteArray, 0, inputByteArray.Length);
                 cryptoStream.FlushFinalBlock();
                 return Convert.ToBase64String(memoryStream.ToArray());
@@ -130,11 +129,10 @@ namespace SnapDevelop.LicenseServices
             try
             {
                 byte[] key = Encoding.UTF8.GetBytes(_EncryptKey.Substring(0, 8));
-                byte[] rgbKey = _KEYS;
                 byte[] inputByteArray = Convert.FromBase64String(decrypt);
-                DESCryptoServiceProvider dESCryptoServiceProvider = new DESCryptoServiceProvider();
+                DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 MemoryStream memoryStream = new MemoryStream();
-                CryptoStream cryptoStream = new CryptoStream(memoryStream, dESCryptoServiceProvider.CreateDecryptor(key, rgbKey), CryptoStreamMode.Write);
+                CryptoStream cryptoStream = new CryptoStream(memoryStream, des.CreateDecryptor(key, _iv), CryptoStreamMode.Write);
                 cryptoStream.Write(inputByteArray, 0, inputByteArray.Length);
                 cryptoStream.FlushFinalBlock();
                 return Encoding.UTF8.GetString(memoryStream.ToArray());

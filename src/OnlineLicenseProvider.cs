@@ -82,15 +82,15 @@ namespace SnapDevelop.LicenseServices
                         // Even when a cached license is found, the result is thrown, not returned,
                         // with IsLicenseLogin true; callers must treat this exception as an
                         // offline login.
-                        var exp = LastUsedLicense(user);//从网络上登陆不上来，只能从本地授权登陆
-                        if (exp != null)
+                        var provider = LastUsedLicense(user);//从网络上登陆不上来，只能从本地授权登陆
+                        if (provider != null)
                         {
                             throw new SDLicenseException
                             {
                                 User = user,
                                 IsUserLogin = true,
                                 IsLicenseLogin = true,
-                                License = exp.License,
+                                License = provider.License,
                                 IsServerError = false,
                                 LocalError = (int)result.Error,
                             };
@@ -139,8 +139,7 @@ namespace SnapDevelop.LicenseServices
 
                 try
                 {
-                    var ret = Verify(user, pwd);
-                    return ret;
+                    return Verify(user, pwd);
 
                 }
                 catch (SDLicenseException)
@@ -167,8 +166,8 @@ namespace SnapDevelop.LicenseServices
                 //用户登陆成功 
                 SaveLoginUserOptions(user, pwd);
                 // ok false means the server accepted the login but the local license could not be
-                // refreshed; en is still read for its License.
-                var(ok, en) = UpdateLicense(user);
+                // refreshed; provider is still read for its License.
+                var (ok, provider) = UpdateLicense(user);
                 if (!ok)
                 {
                     //可能被另外一个终端登陆了 在线授权 导致的。
@@ -177,14 +176,14 @@ namespace SnapDevelop.LicenseServices
                         User = user,
                         IsUserLogin = true,
                         IsLicenseLogin = false,
-                        License = en.License,
+                        License = provider.License,
                         IsServerError = true,
                         ServerError = (int)LicenseServerError.LoginOtherPlace,
                         ErrorMessage = "License is logined in other place",
                     };
                 }
                 // Success returns the updated provider even when only the hardware was added.
-                return en;//允许 添加硬件成功也登陆成功
+                return provider;//允许 添加硬件成功也登陆成功
             }
             else if (result.SrvError.ErrorCode == LicenseServerError.ParamentInvalid)
             {
@@ -263,7 +262,7 @@ namespace SnapDevelop.LicenseServices
                 {
                     // Only after the server confirms the logout is the local license refreshed to
                     // the logged-out state.
-                    var (ok, en) = UpdateLicense(online.User);//刷新，设为未登陆状态
+                    var (ok, provider) = UpdateLicense(online.User);//刷新，设为未登陆状态
                     if (!ok)
                     {
                         //可能被另外一个终端登陆了 在线授权 导致的。
@@ -272,7 +271,7 @@ namespace SnapDevelop.LicenseServices
                             User = online.User,
                             IsUserLogin = true,
                             IsLicenseLogin = false,
-                            License = en.License,
+                            License = provider.License,
                             IsServerError = true,
                             ServerError = (int)LicenseServerError.LoginOtherPlace,
                             ErrorMessage = "Logout successed, but update local license failed",
@@ -304,7 +303,7 @@ namespace SnapDevelop.LicenseServices
 
                     if ((!(license.License.LicenseType == LicenseType.OnlineTrialLicense)) && isTrial)
                     {
-                        var l = license.Switch();
+                        license.Switch();
                     }
                     return;
                 }
@@ -338,7 +337,7 @@ namespace SnapDevelop.LicenseServices
             }
             else if (result.SrvError.ErrorCode == LicenseServerError.Success)
             {
-                var (ok, en) = UpdateLicense(user);
+                var (ok, provider) = UpdateLicense(user);
                 if (!ok)
                 {
                     //可能被另外一个终端登陆了 在线授权 导致的。
@@ -347,7 +346,7 @@ namespace SnapDevelop.LicenseServices
                         User = user,
                         IsUserLogin = true,
                         IsLicenseLogin = false,
-                        License = en.License,
+                        License = provider.License,
                         IsServerError = true,
                         ServerError = (int)LicenseServerError.LoginOtherPlace,
                         ErrorMessage = "License is logined in other place",
